@@ -1,0 +1,7 @@
+namespace SteinkraftXNA.Framework
+{
+    public abstract class Observer<T>
+    {
+        public abstract void Update(T changed);
+    }
+}
