@@ -103,6 +103,9 @@ namespace SteinkraftXNA
 			mbtns.Rmb = ms.RightButton == ButtonState.Pressed;
 			int mouseX = ms.X;
 			int mouseY = ms.Y;
+			state.ProcessMouseInput(mouseX - centerPos.X, mouseY - centerPos.Y, mbtns, elapsedTime);
+			if (!IsMouseVisible)
+				Mouse.SetPosition(centerPos.X, centerPos.Y);
 
 			if (mbtns.NonePressed())
 				state.ProcessNoTouch();

@@ -3,9 +3,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using SteinkraftXNA.Framework;
-using SteinkraftXNA.Framework.GUI;
 using SteinkraftXNA.Framework.Rendering;
-using SteinkraftXNA.Framework.States;
 
 namespace SteinkraftXNA.States
 {

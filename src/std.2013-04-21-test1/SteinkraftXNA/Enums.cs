@@ -18,7 +18,8 @@ namespace SteinkraftXNA
 		Opposed,
 		Ripoff,
 		Pc,
-		RipoffDPAD
+		RipoffDPAD,
+		Keyboard
 	}
 
 	public enum VisualDetailType
@@ -50,6 +51,7 @@ namespace SteinkraftXNA
 		Bottom = 4,
 		Top = 5,
 		None = 6,
+		Any = 23
 	}
 
 	public enum EntityType
@@ -62,6 +64,7 @@ namespace SteinkraftXNA
 		DoorX,
 		DoorXOpen,
 		DoorZ,
-		DoorZOpen
+		DoorZOpen,
+		Any
 	}
 }

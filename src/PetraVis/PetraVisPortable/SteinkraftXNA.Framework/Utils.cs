@@ -41,6 +41,7 @@ namespace SteinkraftXNA.Framework {
     }
 
     public static void StopMouseMode() {
+      mg.IsMouseVisible = false;
     }
 
     public static void EnableBlending() {

@@ -211,6 +211,7 @@ namespace SteinkraftXNA.States
 		{
 			hudRenderer.Dispose();
 			SaveWorld();
+			landscapeRenderer.Dispose();
 		}
 
 		public void DoDigOrPut()
