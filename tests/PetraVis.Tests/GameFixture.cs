@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using Microsoft.Xna.Framework;
 using SteinkraftXNA;
 using SteinkraftXNA.Framework;
 using SteinkraftXNA.States;
@@ -70,6 +71,36 @@ namespace PetraVis.Tests
             var scene = new LandscapeScene(Game, 42, source);
             Game.State = scene;
             return scene;
+        }
+
+        public static Terrain TerrainOf(LandscapeScene scene)
+        {
+            return Field<Terrain>(scene, "terrain");
+        }
+
+        // points the camera from pos along dir and lets a frame pick the block under the crosshair
+        public static void Aim(LandscapeScene scene, Vector3 pos, Vector3 dir)
+        {
+            PerspectiveCamera cam = scene.GetCamera();
+            cam.Pos = pos;
+            dir.Normalize();
+            cam.Normal = dir;
+            scene.ProcessMouseInput(0, 0, new MouseBtns(), 16);
+            scene.Draw(16);
+        }
+
+        // a click of the left (dig) or right (put) mouse button
+        public static void Click(LandscapeScene scene, bool left)
+        {
+            scene.ProcessMouseInput(0, 0, new MouseBtns(left, false, !left), 16);
+            scene.ProcessMouseInput(0, 0, new MouseBtns(), 16);
+        }
+
+        // a press on the menu at (x, y), y counted from the bottom as MenuState takes it
+        public static void Press(MenuState menu, int x, int y)
+        {
+            menu.ProcessNoTouch();
+            menu.ProcessTouch(x, y, 16);
         }
 
         public static T Field<T>(object o, string name)

@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.Linq;
+using SteinkraftXNA;
+using SteinkraftXNA.Framework;
+using SteinkraftXNA.Rendering.Meshes;
+using SteinkraftXNA.Rendering.Voxelrenderer;
+using Xunit;
+
+namespace PetraVis.Tests
+{
+    [Collection("Game")]
+    public class WorldTests
+    {
+        private readonly GameFixture f;
+
+        public WorldTests(GameFixture f)
+        {
+            this.f = f;
+        }
+
+        private static List<int[]> Allocated(ChunkMesh[,] chunks)
+        {
+            var list = new List<int[]>();
+            for (int i = 0; i < ChunkMeshRenderer.NumChunksXz; i++)
+                for (int j = 0; j < ChunkMeshRenderer.NumChunksXz; j++)
+                    if (chunks[i, j] != null)
+                        list.Add(new[] { i, j });
+            return list;
+        }
+
+        [Fact]
+        public void ChunksAroundThePlayerAreBuiltNearestFirstAndFreedWhenLeftBehind()
+        {
+            f.Run(() =>
+            {
+                // very low detail: the chunks next to the player's, one built a second
+                var scene = f.NewWorld(TerrainSource.Flat);
+                object renderer = GameFixture.Field<object>(scene.GetRenderer(), "voxelRenderer");
+                var chunks = GameFixture.Field<ChunkMesh[,]>(renderer, "chunkMeshes");
+                var toAllocate = GameFixture.Field<IList<ScheduledChunk>>(renderer, "toAllocate");
+                Assert.Single(Allocated(chunks));
+                Assert.NotNull(chunks[16, 16]);
+
+                scene.Draw(16);
+                List<int[]> built = Allocated(chunks);
+                Assert.Equal(2, built.Count);
+                Assert.All(built, c => Assert.True(System.Math.Abs(c[0] - 16) <= 1 && System.Math.Abs(c[1] - 16) <= 1));
+                scene.Draw(16);
+                Assert.Equal(2, Allocated(chunks).Count);
+
+                // flying east a chunk at a time leaves the first chunks behind
+                PerspectiveCamera cam = scene.GetCamera();
+                for (int i = 0; i < 3; i++)
+                {
+                    cam.Pos.X += 8;
+                    scene.Draw(16);
+                    scene.Draw(16);
+                }
+                Assert.Equal(new[] { new[] { 18, 16 }, new[] { 19, 16 } }, Allocated(chunks));
+                // the neighbours not yet built, each queued once
+                Assert.Equal(7, toAllocate.Count);
+            });
+        }
+
+        [Fact]
+        public void EachTerrainKindBuildsWhatItsGeneratorDescribes()
+        {
+            Globals.VisualDetail = VisualDetailType.Medium;
+
+            var flat = new Terrain(TerrainSource.Flat, 1);
+            for (int x = 0; x < Terrain.MaxX; x += 17)
+                for (int z = 0; z < Terrain.MaxZ; z += 13)
+                {
+                    Assert.Equal(1, flat.Get(x, 0, z));
+                    Assert.Equal(0, flat.Get(x, 1, z));
+                }
+
+            byte[] perlin = new Terrain(TerrainSource.Perlin, 7).GetDataPtr();
+            Assert.Equal(perlin, new Terrain(TerrainSource.Perlin, 7).GetDataPtr());
+            Assert.NotEqual(perlin, new Terrain(TerrainSource.Perlin, 8).GetDataPtr());
+            Assert.Contains(perlin, b => b != 0);
+            Assert.Contains((byte) 0, perlin);
+
+            var sphere = new Terrain(TerrainSource.Sphere, 1);
+            Assert.NotEqual(0, sphere.Get(128, 8, 135));
+            Assert.Equal(0, sphere.Get(128, 8, 128));
+            Assert.Equal(1, sphere.Get(0, 0, 0));
+
+            var pyramid = new Terrain(TerrainSource.Pyramid, 1);
+            Assert.Equal(1, pyramid.Get(135, 7, 135));
+            Assert.Equal(0, pyramid.Get(135, 8, 135));
+            Assert.Equal(0, pyramid.Get(100, 1, 100));
+
+            var random = new Terrain(TerrainSource.Random, 1);
+            for (int x = 0; x < Terrain.MaxX; x += 31)
+            {
+                Assert.InRange(random.Get(x, 7, x), 1, 64);
+                Assert.Equal(0, random.Get(x, 12, x));
+            }
+        }
+    }
+}
