@@ -63,6 +63,28 @@ namespace PetraVis.Tests
         }
 
         [Fact]
+        public void ChangedBlocksAreRebuiltWhileAChunkBesideThemIsNotBuilt()
+        {
+            f.Run(() =>
+            {
+                var scene = f.NewWorld(TerrainSource.Flat);
+                Terrain t = GameFixture.TerrainOf(scene);
+                var chunks = GameFixture.Field<ChunkMesh[,]>(
+                    GameFixture.Field<object>(scene.GetRenderer(), "voxelRenderer"), "chunkMeshes");
+                scene.Draw(16);
+                Assert.NotNull(chunks[15, 15]);
+                Assert.Null(chunks[15, 16]);
+                int before = GameFixture.Field<int>(chunks[15, 15], "VertexCount");
+
+                // the first block is on the edge to the chunk (15, 16), which is not built yet
+                t.Set(128, 1, 130, 1);
+                t.Set(122, 1, 122, 1);
+                scene.Draw(16);
+                Assert.True(GameFixture.Field<int>(chunks[15, 15], "VertexCount") > before);
+            });
+        }
+
+        [Fact]
         public void EachTerrainKindBuildsWhatItsGeneratorDescribes()
         {
             Globals.VisualDetail = VisualDetailType.Medium;

@@ -189,7 +189,7 @@ namespace SteinkraftXNA.Rendering.Voxelrenderer
 				int x = chk.X;
 				int z = chk.Z;
 				if (chunkMeshes[x, z] == null || entityBatches[x, z] == null)
-					return;
+					continue;
 				if (chk.EntityUpdate)
 					entityBatches[x, z].Update();
 				else
