@@ -89,6 +89,13 @@ namespace PetraVis.Tests
             scene.Draw(16);
         }
 
+        // frames of keyboard input with the given keys held
+        public static void Keys(LandscapeScene scene, int frames, params Microsoft.Xna.Framework.Input.Keys[] keys)
+        {
+            for (int i = 0; i < frames; i++)
+                scene.ProcessKeyboardInput(new Microsoft.Xna.Framework.Input.KeyboardState(keys), 16);
+        }
+
         // a click of the left (dig) or right (put) mouse button
         public static void Click(LandscapeScene scene, bool left)
         {

@@ -63,9 +63,13 @@ namespace PetraVis.Tests
                 Assert.Equal(1, GameFixture.TerrainOf(scene).Get(10, 0, 10));
                 Assert.Equal(0, GameFixture.TerrainOf(scene).Get(10, 1, 10));
 
+                Assert.False(f.Game.IsMouseVisible);
+
                 menu = Menu(false);
+                Assert.True(f.Game.IsMouseVisible);
                 menu.ProcessKeyboardInput(new KeyboardState(Keys.Space), 16);
                 Assert.IsType<LandscapeScene>(f.Game.State);
+                Assert.False(f.Game.IsMouseVisible);
             });
         }
 

@@ -10,18 +10,11 @@ namespace PetraVis.Tests
     [Collection("Game")]
     public class MovementTests
     {
-        private static readonly KeyboardState NoKeys = new KeyboardState();
         private readonly GameFixture f;
 
         public MovementTests(GameFixture f)
         {
             this.f = f;
-        }
-
-        private static void Keys(LandscapeScene scene, int frames, params Keys[] keys)
-        {
-            for (int i = 0; i < frames; i++)
-                scene.ProcessKeyboardInput(new KeyboardState(keys), 16);
         }
 
         [Fact]
@@ -33,26 +26,26 @@ namespace PetraVis.Tests
                 Terrain t = GameFixture.TerrainOf(scene);
                 PerspectiveCamera cam = scene.GetCamera();
 
-                Keys(scene, 300);
+                GameFixture.Keys(scene, 300);
                 Assert.InRange(cam.Pos.Y, 2f, 3f);
                 float ground = cam.Pos.Y;
 
-                Keys(scene, 1, Microsoft.Xna.Framework.Input.Keys.Space);
-                Keys(scene, 5);
+                GameFixture.Keys(scene, 1, Keys.Space);
+                GameFixture.Keys(scene, 5);
                 Assert.True(cam.Pos.Y > ground + 0.1f);
-                Keys(scene, 300);
+                GameFixture.Keys(scene, 300);
                 Assert.InRange(cam.Pos.Y, 2f, 3f);
 
                 for (int y = 1; y <= 3; y++)
                     t.Set(128, y, 131, 1);
-                Keys(scene, 200, Microsoft.Xna.Framework.Input.Keys.W);
+                GameFixture.Keys(scene, 200, Keys.W);
                 Assert.InRange(cam.Pos.Z, 129.5f, 131f);
-                Keys(scene, 50, Microsoft.Xna.Framework.Input.Keys.S);
+                GameFixture.Keys(scene, 50, Keys.S);
                 Assert.True(cam.Pos.Z < 129.5f);
 
                 cam.Pos.Y = 10f;
-                Keys(scene, 1, Microsoft.Xna.Framework.Input.Keys.F);
-                Keys(scene, 100);
+                GameFixture.Keys(scene, 1, Keys.F);
+                GameFixture.Keys(scene, 100);
                 Assert.Equal(10f, cam.Pos.Y);
             });
         }
@@ -70,10 +63,10 @@ namespace PetraVis.Tests
                     t.Set(128, y, 131, 1);
                     t.AddEntity(new Entity(128, y, 131, EntityType.Ladder, CubeFace.Back));
                 }
-                Keys(scene, 300);
+                GameFixture.Keys(scene, 300);
                 float ground = cam.Pos.Y;
 
-                Keys(scene, 90, Microsoft.Xna.Framework.Input.Keys.W);
+                GameFixture.Keys(scene, 90, Keys.W);
                 Assert.True(cam.Pos.Y > ground + 1.2f);
                 Assert.True(cam.Pos.Z < 131f);
             });

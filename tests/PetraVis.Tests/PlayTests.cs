@@ -179,13 +179,11 @@ namespace PetraVis.Tests
                 var scene = f.NewWorld(TerrainSource.Flat);
                 float y = scene.GetCamera().Pos.Y;
                 Assert.False(scene.ProcessBackButton());
-                for (int i = 0; i < 20; i++)
-                    scene.ProcessKeyboardInput(new KeyboardState(), 16);
+                GameFixture.Keys(scene, 20);
                 Assert.Equal(y, scene.GetCamera().Pos.Y);
 
                 scene.ProcessBackButton();
-                for (int i = 0; i < 20; i++)
-                    scene.ProcessKeyboardInput(new KeyboardState(), 16);
+                GameFixture.Keys(scene, 20);
                 Assert.True(scene.GetCamera().Pos.Y < y);
             });
         }

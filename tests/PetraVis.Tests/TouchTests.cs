@@ -1,6 +1,5 @@
 using System.Threading;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using SteinkraftXNA;
 using SteinkraftXNA.Framework;
 using SteinkraftXNA.States;
@@ -25,12 +24,6 @@ namespace PetraVis.Tests
             scene.ProcessTouch(x, y, 16);
         }
 
-        private static void Fall(LandscapeScene scene, int frames)
-        {
-            for (int i = 0; i < frames; i++)
-                scene.ProcessKeyboardInput(new KeyboardState(), 16);
-        }
-
         [Fact]
         public void DefaultAndOpposedJoysticksMoveAndLookAndTheJumpButtonJumpsOrFlies()
         {
@@ -38,7 +31,7 @@ namespace PetraVis.Tests
             {
                 var scene = f.NewWorld(TerrainSource.Flat, InputMethodType.Default);
                 PerspectiveCamera cam = scene.GetCamera();
-                Fall(scene, 300);
+                GameFixture.Keys(scene, 300);
                 float ground = cam.Pos.Y;
 
                 Touch(scene, 72, 140);
@@ -47,14 +40,14 @@ namespace PetraVis.Tests
                 Assert.True(cam.Normal.X > 0.01f);
 
                 Touch(scene, 764, 372);
-                Fall(scene, 5);
+                GameFixture.Keys(scene, 5);
                 Assert.True(cam.Pos.Y > ground + 0.1f);
-                Fall(scene, 300);
+                GameFixture.Keys(scene, 300);
                 Thread.Sleep(250);
                 Touch(scene, 764, 372);
                 Touch(scene, 764, 372);
                 cam.Pos.Y = 10f;
-                Fall(scene, 50);
+                GameFixture.Keys(scene, 50);
                 Assert.Equal(10f, cam.Pos.Y);
 
                 scene = f.NewWorld(TerrainSource.Flat, InputMethodType.Opposed);

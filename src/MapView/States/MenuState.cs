@@ -80,6 +80,7 @@ namespace SteinkraftXNA.States
             if (keyState.IsKeyDown(Keys.Space))
             {
                 Utils.DisableBlending();
+                Utils.StopMouseMode();
                 G.State = new LandscapeScene(G, (int)Utils.Time(), TerrainSource.Perlin);
             }
         }
