@@ -32,11 +32,6 @@ namespace PetraVis.Tests
             GameFixture.Click(scene, false);
         }
 
-        private static List<Entity> EntitiesAt(Terrain t, int x, int y, int z)
-        {
-            return t.GetEntitiesAtPos(x, y, z);
-        }
-
         [Fact]
         public void OverlayPicksABlockOrAnEntity()
         {
@@ -77,32 +72,32 @@ namespace PetraVis.Tests
                 Assert.False(t.HasEntities());
 
                 Put(scene, (int) EntityTexIndices.Ladder, Ahead);
-                Assert.Equal(EntityType.Ladder, EntitiesAt(t, 128, 2, 131).Single().Type);
+                Assert.Equal(EntityType.Ladder, t.GetEntitiesAtPos(128, 2, 131).Single().Type);
                 Assert.Equal(0, t.Get(128, 2, 130));
 
                 Put(scene, (int) EntityTexIndices.Mushroom, Down);
-                Assert.Equal(EntityType.Mushroom, EntitiesAt(t, 128, 1, 130).Single().Type);
+                Assert.Equal(EntityType.Mushroom, t.GetEntitiesAtPos(128, 1, 130).Single().Type);
                 Assert.Equal(Terrain.InvisSolid, t.Get(128, 1, 130));
                 GameFixture.Aim(scene, Eye, Down);
                 GameFixture.Click(scene, true);
                 Assert.Equal(0, t.Get(128, 1, 130));
-                Assert.Empty(EntitiesAt(t, 128, 1, 130));
+                Assert.Empty(t.GetEntitiesAtPos(128, 1, 130));
 
                 Put(scene, (int) EntityTexIndices.Glass, Down);
-                Assert.Equal(EntityType.Glass, EntitiesAt(t, 128, 1, 130).Single().Type);
+                Assert.Equal(EntityType.Glass, t.GetEntitiesAtPos(128, 1, 130).Single().Type);
                 t.RemoveEntityAt(128, 1, 130);
                 t.Set(128, 1, 130, 0);
 
                 Put(scene, (int) EntityTexIndices.Door, Down);
-                Assert.Equal(EntityType.DoorZ, EntitiesAt(t, 128, 1, 130).Single().Type);
+                Assert.Equal(EntityType.DoorZ, t.GetEntitiesAtPos(128, 1, 130).Single().Type);
                 Assert.Equal(Terrain.InvisDoor, t.Get(128, 2, 130));
                 Assert.False(t.IsEmptyPos(128, 2, 130));
 
                 Put(scene, (int) EntityTexIndices.Door, Ahead);
-                Assert.Equal(EntityType.DoorZOpen, EntitiesAt(t, 128, 1, 130).Single().Type);
+                Assert.Equal(EntityType.DoorZOpen, t.GetEntitiesAtPos(128, 1, 130).Single().Type);
                 Assert.True(t.IsEmptyPos(128, 2, 130));
                 Put(scene, (int) EntityTexIndices.Door, Ahead);
-                Assert.Equal(EntityType.DoorZ, EntitiesAt(t, 128, 1, 130).Single().Type);
+                Assert.Equal(EntityType.DoorZ, t.GetEntitiesAtPos(128, 1, 130).Single().Type);
             });
         }
 

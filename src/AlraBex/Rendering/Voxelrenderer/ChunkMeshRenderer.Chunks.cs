@@ -52,6 +52,8 @@ namespace SteinkraftXNA.Rendering.Voxelrenderer
 		// drops the entries that no longer apply and keeps each chunk once, in the order queued
 		private static void KeepApplying(IList<ScheduledChunk> queue, Func<ScheduledChunk, bool> applies)
 		{
+			if (queue.Count == 0)
+				return;
 			var queued = new bool[NumChunksXz, NumChunksXz];
 			var kept = new List<ScheduledChunk>();
 			foreach (ScheduledChunk chk in queue)
