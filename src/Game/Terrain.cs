@@ -53,7 +53,7 @@ namespace SteinkraftXNA
 			switch (source)
 			{
 				case TerrainSource.File:
-					LoadTerrainFromFile(null);
+					LoadTerrainFromFile();
 					break;
 				case TerrainSource.Sphere:
 					GenerateSpherishTerrain();
@@ -382,9 +382,9 @@ namespace SteinkraftXNA
 				if (entity.Pos != pos)
 					continue;
 
-				doit = true;
 				if (entity.Cface == cface || cface == CubeFace.Any)
 				{
+					doit = true;
 					deleteEntity = true;
 					lastEntity = new Entity(entity);
 					entityUpdate = true;

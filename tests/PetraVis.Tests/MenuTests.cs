@@ -146,6 +146,11 @@ namespace PetraVis.Tests
                 GameFixture.Press(menu, 400, NewWorldY);
                 Assert.False(menu.ProcessBackButton());
                 Assert.Equal(MenuScreenType.Main, menu.CurScreen);
+                // a setting changed on its screen is no step of its own
+                GameFixture.Press(menu, 400, SettingsY);
+                GameFixture.Press(menu, 400, 366);  // Very Low
+                menu.ProcessBackButton();
+                Assert.Equal(MenuScreenType.Main, menu.CurScreen);
                 menu.ProcessBackButton();
                 Assert.IsType<SplashState>(f.Game.State);
             });

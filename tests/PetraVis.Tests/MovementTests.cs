@@ -47,6 +47,10 @@ namespace PetraVis.Tests
                 GameFixture.Keys(scene, 1, Keys.F);
                 GameFixture.Keys(scene, 100);
                 Assert.Equal(10f, cam.Pos.Y);
+                // F held for two frames ends flying once
+                GameFixture.Keys(scene, 2, Keys.F);
+                GameFixture.Keys(scene, 100);
+                Assert.True(cam.Pos.Y < 10f);
             });
         }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using SteinkraftXNA;
 using SteinkraftXNA.Framework.Math;
+using SteinkraftXNA.Framework.Rendering;
 using SteinkraftXNA.Rendering.Meshes;
 using Xunit;
 
@@ -57,6 +58,16 @@ namespace PetraVis.Tests
             t.AddEntity(new Entity(20, 1, 20, EntityType.Torch, CubeFace.Left));
             Assert.Equal(0.5f, t.DistToNearestLight(19.5f, 1f, 20f));
             Assert.Equal(256f, t.DistToNearestLight(21f, 1f, 20f));
+        }
+
+        [Fact]
+        public void SpritesAndTexCoordRectsCompareByValueAndWithNull()
+        {
+            Assert.True(new Sprite(1, 2, 3, 4, 0f, 0.25f, 0.5f, 1f) == new Sprite(1, 2, 3, 4, 0f, 0.25f, 0.5f, 1f));
+            Assert.True(new Sprite() != new Sprite(1, 2, 3, 4, 0f, 0.25f, 0.5f, 1f));
+            Assert.False(new Sprite() == null);
+            Assert.True(new TexCoordRect(0f, 1f, 0f, 1f) == new TexCoordRect(0f, 1f, 0f, 1f));
+            Assert.True(new TexCoordRect() != null);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SteinkraftXNA;
 using SteinkraftXNA.Framework;
+using SteinkraftXNA.Framework.Math;
 using SteinkraftXNA.Rendering.Meshes;
 using SteinkraftXNA.Rendering.Voxelrenderer;
 using Xunit;
@@ -59,6 +60,17 @@ namespace PetraVis.Tests
                 Assert.Equal(new[] { new[] { 18, 16 }, new[] { 19, 16 } }, Allocated(chunks));
                 // the neighbours not yet built, each queued once
                 Assert.Equal(7, toAllocate.Count);
+
+                // the clouds lie inside the box their chunk is culled by
+                SkyMesh sky = GameFixture.Field<SkyMesh[,]>(renderer, "skyMeshes")[19, 16];
+                foreach (int h in GameFixture.Field<int[]>(sky, "cloudHeights"))
+                    Assert.InRange(32f + h, sky.GetBoundingBox().Min.Y, sky.GetBoundingBox().Max.Y);
+
+                // a full reset of the terrain builds the player's chunk anew and frees the others
+                ChunkMesh old = chunks[19, 16];
+                ((ChunkMeshRenderer) renderer).Update((BlockPos) null);
+                Assert.Equal(new[] { new[] { 19, 16 } }, Allocated(chunks));
+                Assert.NotSame(old, chunks[19, 16]);
             });
         }
 
@@ -112,6 +124,14 @@ namespace PetraVis.Tests
             Assert.Equal(1, pyramid.Get(135, 7, 135));
             Assert.Equal(0, pyramid.Get(135, 8, 135));
             Assert.Equal(0, pyramid.Get(100, 1, 100));
+
+            // the file source reads the default terrain file
+            flat.QSet(3, 5, 3, 9);
+            flat.SaveTerrainToFile();
+            Assert.Equal(9, new Terrain(TerrainSource.File, 1).Get(3, 5, 3));
+
+            // the noise runs on across the lattice lines left of the origin
+            Assert.Equal(Noise.CalcNoise(-1.001f, 0.5f, 7), Noise.CalcNoise(-0.999f, 0.5f, 7), 2);
 
             var random = new Terrain(TerrainSource.Random, 1);
             for (int x = 0; x < Terrain.MaxX; x += 31)

@@ -30,7 +30,10 @@ namespace SteinkraftXNA.Rendering
 				BlockExplAnim anim = anims[i];
 				anim.Update();
 				if (!anim.Render())
+				{
+					anim.Dispose();
 					anims.RemoveAt(i);
+				}
 			}
 		}
 	}

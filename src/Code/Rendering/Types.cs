@@ -70,12 +70,12 @@ namespace SteinkraftXNA.Framework.Rendering
 
 		public static bool operator ==(Sprite left, Sprite right)
 		{
-			return left.Equals(right);
+			return Equals(left, right);
 		}
 
 		public static bool operator !=(Sprite left, Sprite right)
 		{
-			return !left.Equals(right);
+			return !Equals(left, right);
 		}
 	}
 

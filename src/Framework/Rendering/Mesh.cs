@@ -94,12 +94,12 @@ namespace SteinkraftXNA.Framework.Rendering
 
         public static bool operator ==(TexCoordRect left, TexCoordRect right)
         {
-            return left.Equals(right);
+            return Equals(left, right);
         }
 
         public static bool operator !=(TexCoordRect left, TexCoordRect right)
         {
-            return !left.Equals(right);
+            return !Equals(left, right);
         }
 
         public Boolean Default()

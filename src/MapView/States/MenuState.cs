@@ -509,6 +509,7 @@ namespace SteinkraftXNA.States
                     return;
             }
             InitSettingsScreen();
+            menuScreenStack.Pop();
         }
 
         public static void SaveSettings()
@@ -536,11 +537,13 @@ namespace SteinkraftXNA.States
                 case "previousWorld":
                     SelectPrevWorld();
                     InitLoadWorldScreen();
+                    menuScreenStack.Pop();
                     break;
 
                 case "nextWorld":
                     SelectNextWorld();
                     InitLoadWorldScreen();
+                    menuScreenStack.Pop();
                     break;
 
                 case "loadSelWorldServer":
@@ -596,6 +599,7 @@ namespace SteinkraftXNA.States
                         } while (!Utils.FileExists(worldFilename) && selectedWorld <= MaxNumWorlds);
                     }
                     InitLoadWorldScreen();
+                    menuScreenStack.Pop();
                     break;
 
                 case "backToMain":

@@ -80,11 +80,11 @@ namespace SteinkraftXNA.Rendering.Meshes
          
 
             var toWrite = 0;
-            for (var i = 0; i < numWriteCubes; i += 4 * Comps.NumCoordsPerVx())
+            for (var i = 0; i < ftemp2.Length; i += 4 * Comps.NumCoordsPerVx())
             {
                
 
-                if (face == CubeFace.None || ((int)face) == i)
+                if (face == CubeFace.None || ((int)face) == i / (4 * Comps.NumCoordsPerVx()))
                 {
 
                 

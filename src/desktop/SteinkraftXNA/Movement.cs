@@ -225,6 +225,7 @@ namespace SteinkraftXNA
                 onLadder = false;
                 pos.X -= ladderOffsets[0]*0.25f;
                 pos.Z -= ladderOffsets[1]*0.25f;
+                cam.Pos = pos;
             }
 
             int fx = (int)pos.X;

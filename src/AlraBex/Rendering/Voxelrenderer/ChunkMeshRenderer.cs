@@ -151,9 +151,9 @@ namespace SteinkraftXNA.Rendering.Voxelrenderer
 		// cleanup
 		private void Reset()
 		{
-			chunkMeshes.Initialize();
-			skyMeshes.Initialize();
-			entityBatches.Initialize();
+			for (int i = 0; i < NumChunksXz; i++)
+				for (int j = 0; j < NumChunksXz; j++)
+					FreeChunk(i, j);
 
 			lastSceneUpdate = 0;
 

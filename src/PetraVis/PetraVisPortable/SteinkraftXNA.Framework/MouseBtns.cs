@@ -41,11 +41,11 @@ namespace SteinkraftXNA.Framework {
     }
 
     public static bool operator ==(MouseBtns left, MouseBtns right) {
-      return left.Equals(right);
+      return Equals(left, right);
     }
 
     public static bool operator !=(MouseBtns left, MouseBtns right) {
-      return !left.Equals(right);
+      return !Equals(left, right);
     }
   }
 }

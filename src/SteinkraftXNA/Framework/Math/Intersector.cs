@@ -73,7 +73,7 @@ namespace SteinkraftXNA.Framework.Math
                 }
             }
 
-            if (nearestV != Vector3.Zero)
+            if (nearest != float.MaxValue)
             {
                 isect = nearestV;
                 return true;

@@ -67,7 +67,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 
 			Utils.GlPushMatrix();
 			Utils.GlTranslatef(minX, 0f, minZ);
-			Utils.GlScalef(8f, 8f, 8f);
+			Utils.GlScalef(maxX - minX, 16f, maxZ - minZ);
 
 			block.Render();
 

@@ -52,7 +52,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 
         public BoundingBox GetBoundingBox()
         {
-            return new BoundingBox(new Vector3(minX, 0, minZ), new Vector3(maxX, 16, maxZ));
+            return new BoundingBox(new Vector3(minX, CloudY - 12, minZ), new Vector3(maxX, CloudY + 12 + NumClouds, maxZ));
         }
 
         private void AddCloud(float[] verts, int offset, int x, int z, float cloudSize)
@@ -60,7 +60,7 @@ namespace SteinkraftXNA.Rendering.Meshes
             float cloudY = (Utils.Rand()%24) - 12;
             for (int i = 0; i < NumClouds; i++)
             {
-                if (cloudHeights[i] - cloudY <= 2)
+                if (cloudHeights[i] != -1 && Utils.Abs(cloudHeights[i] - cloudY) <= 2)
                 {
                     cloudY++;
                 }
@@ -70,6 +70,7 @@ namespace SteinkraftXNA.Rendering.Meshes
                 if (cloudHeights[i] == -1)
                 {
                     cloudHeights[i] = (int) cloudY;
+                    break;
                 }
             }
 

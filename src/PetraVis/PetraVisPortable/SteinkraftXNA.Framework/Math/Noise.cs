@@ -6,8 +6,8 @@ namespace SteinkraftXNA.Framework.Math
     {
         public static float CalcNoise(float x, float y, int rval)
         {
-            float intX = (int) x;
-            float intY = (int) y;
+            float intX = (float) System.Math.Floor(x);
+            float intY = (float) System.Math.Floor(y);
 
             float v1 = NoiseFunc(intX, intY, rval);
             float v2 = NoiseFunc(intX + 1, intY, rval);

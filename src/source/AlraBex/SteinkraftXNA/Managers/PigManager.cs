@@ -20,13 +20,13 @@ namespace SteinkraftXNA.Managers
 		public const float PigScale = 0.5f;
 		public const float PigScaleh = 0.25f;
 		readonly List<Pig> pigs = new List<Pig>();
-		Vector3 camPos;
+		PerspectiveCamera cam;
 		Mesh pigMesh;
 
-		public PigManager(Vector3 camPos, Terrain terrain)
+		public PigManager(PerspectiveCamera cam, Terrain terrain)
 		{
 			Pig.T = terrain;
-			this.camPos = camPos;
+			this.cam = cam;
 			SetupPigMesh();
 		}
 
@@ -58,9 +58,9 @@ namespace SteinkraftXNA.Managers
 
 		public void Update(long delta)
 		{
-			var camXi = (int)camPos.X;
-			var camYi = (int)camPos.Y;
-			var camZi = (int)camPos.Z;
+			var camXi = (int)cam.Pos.X;
+			var camYi = (int)cam.Pos.Y;
+			var camZi = (int)cam.Pos.Z;
 			foreach (var p in pigs)
 			{
 				p.Update(camXi, camYi, camZi, delta);

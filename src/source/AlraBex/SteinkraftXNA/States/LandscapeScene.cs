@@ -27,6 +27,7 @@ namespace SteinkraftXNA.States
         public bool TexSelOverlayActive;
         public bool TexSelOverlayFinished;
 		PerspectiveCamera cam;
+		bool flyKeyWasDown;
 		HudRenderer hudRenderer;
         InputMethod im;
 		LandscapeRenderer landscapeRenderer;
@@ -112,10 +113,11 @@ namespace SteinkraftXNA.States
 			{
 				mvmt.Jump(false);
 			}
-			if (keyState.IsKeyDown(Keys.F))
+			if (keyState.IsKeyDown(Keys.F) && !flyKeyWasDown)
 			{
 				mvmt.ToggleFlyMode();
 			}
+			flyKeyWasDown = keyState.IsKeyDown(Keys.F);
 			if (!paused)
 			{
 				mvmt.Update(delta, false);
@@ -528,7 +530,7 @@ namespace SteinkraftXNA.States
 					cam.Pos = new Vector3(posArray[0], posArray[1], posArray[2]);
 				}
             }
-			pigManager = new PigManager(cam.Pos, terrain);
+			pigManager = new PigManager(cam, terrain);
             mvmt = new Movement(cam, terrain, false);
             landscapeRenderer = new LandscapeRenderer(terrain, cam, pigManager);
             terrain.AddObserver(landscapeRenderer);
