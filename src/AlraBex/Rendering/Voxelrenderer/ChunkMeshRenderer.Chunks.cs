@@ -8,9 +8,7 @@ namespace SteinkraftXNA.Rendering.Voxelrenderer
 	{
 		public void Dispose()
 		{
-			for (int i = 0; i < NumChunksXz; i++)
-				for (int j = 0; j < NumChunksXz; j++)
-					FreeChunk(i, j);
+			FreeAllChunks();
 			Utils.SafeDispose(ref seaPlane);
 		}
 
@@ -47,6 +45,13 @@ namespace SteinkraftXNA.Rendering.Voxelrenderer
 			Utils.SafeDispose(ref chunkMeshes[x, z]);
 			Utils.SafeDispose(ref skyMeshes[x, z]);
 			Utils.SafeDispose(ref entityBatches[x, z]);
+		}
+
+		private void FreeAllChunks()
+		{
+			for (int i = 0; i < NumChunksXz; i++)
+				for (int j = 0; j < NumChunksXz; j++)
+					FreeChunk(i, j);
 		}
 
 		// drops the entries that no longer apply and keeps each chunk once, in the order queued

@@ -151,9 +151,7 @@ namespace SteinkraftXNA.Rendering.Voxelrenderer
 		// cleanup
 		private void Reset()
 		{
-			for (int i = 0; i < NumChunksXz; i++)
-				for (int j = 0; j < NumChunksXz; j++)
-					FreeChunk(i, j);
+			FreeAllChunks();
 
 			lastSceneUpdate = 0;
 
