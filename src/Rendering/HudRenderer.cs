@@ -1,31 +1,29 @@
 using System;
 using Microsoft.Xna.Framework;
-using SteinkraftXNA;
 using SteinkraftXNA.Framework;
 using SteinkraftXNA.Framework.Rendering;
 using SteinkraftXNA.Rendering.Meshes;
-using Texture = SteinkraftXNA.Framework.Rendering.TexCoordRect;
 
 namespace SteinkraftXNA.Rendering
 {
     public class HudRenderer : IDisposable
     {
         // ReSharper disable InconsistentNaming
-        private static readonly Texture TxrTex         = new Texture(0, 128, 0, 128);
-        private static readonly Texture TxrEntities    = new Texture(128, 144, 0, 112);
-        private static readonly Texture TxrOuterCirc   = new Texture(128, 256, 128, 256);
-        private static readonly Texture TxrInnerCirc   = new Texture(0, 32, 128, 160);
-        private static readonly Texture TxrDigBtn      = new Texture(32, 64, 128, 160);
-        private static readonly Texture TxrPutBtn      = new Texture(64, 96, 128, 160);
-        private static readonly Texture TxrJumpBtn     = new Texture(96, 128, 128, 160);
-        private static readonly Texture TxrMenuBtn     = new Texture(0, 64, 160, 176);
-        private static readonly Texture TxrFbackInner  = new Texture(48, 64, 192, 208);
-        private static readonly Texture TxrFbackOuter  = new Texture(64, 96, 160, 192);
-        private static readonly Texture TxrDPADLeft    = new Texture(0, 16, 176, 192);
-        private static readonly Texture TxrDPADRight   = new Texture(48, 64, 176, 192);
-        private static readonly Texture TxrDPADUp      = new Texture(16, 32, 192, 208);
-        private static readonly Texture TxrDPADDown    = new Texture(0, 16, 192, 208);
-        private static readonly Texture TxrDPADCenter  = new Texture(32, 48, 192, 208);
+        private static readonly TexCoordRect TxrTex         = new TexCoordRect(0, 128, 0, 128);
+        private static readonly TexCoordRect TxrEntities    = new TexCoordRect(128, 144, 0, 112);
+        private static readonly TexCoordRect TxrOuterCirc   = new TexCoordRect(128, 256, 128, 256);
+        private static readonly TexCoordRect TxrInnerCirc   = new TexCoordRect(0, 32, 128, 160);
+        private static readonly TexCoordRect TxrDigBtn      = new TexCoordRect(32, 64, 128, 160);
+        private static readonly TexCoordRect TxrPutBtn      = new TexCoordRect(64, 96, 128, 160);
+        private static readonly TexCoordRect TxrJumpBtn     = new TexCoordRect(96, 128, 128, 160);
+        private static readonly TexCoordRect TxrMenuBtn     = new TexCoordRect(0, 64, 160, 176);
+        private static readonly TexCoordRect TxrFbackInner  = new TexCoordRect(48, 64, 192, 208);
+        private static readonly TexCoordRect TxrFbackOuter  = new TexCoordRect(64, 96, 160, 192);
+        private static readonly TexCoordRect TxrDPADLeft    = new TexCoordRect(0, 16, 176, 192);
+        private static readonly TexCoordRect TxrDPADRight   = new TexCoordRect(48, 64, 176, 192);
+        private static readonly TexCoordRect TxrDPADUp      = new TexCoordRect(16, 32, 192, 208);
+        private static readonly TexCoordRect TxrDPADDown    = new TexCoordRect(0, 16, 192, 208);
+        private static readonly TexCoordRect TxrDPADCenter  = new TexCoordRect(32, 48, 192, 208);
         // ReSharper restore InconsistentNaming
 
         private const int CshTxRow = 0;

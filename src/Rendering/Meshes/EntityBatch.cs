@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SteinkraftXNA.Framework.Rendering;
-using Vector3f = Microsoft.Xna.Framework.Vector3;
 
 namespace SteinkraftXNA.Rendering.Meshes {
   public class EntityBatch : System.IDisposable {
