@@ -282,7 +282,7 @@ namespace SteinkraftXNA
             }
             else
             {
-                int cff = (int) al.X;
+                int x = (int) al.X;
                 int y = (int) al.Y - 1;
                 int z = (int) al.Z;
 
@@ -291,15 +291,15 @@ namespace SteinkraftXNA
 
                 if (!flyMode && terrain.HasEntities())
                 {
-                    var ent = terrain.GetEntitiesAtPos(cff, y, z, EntityType.Ladder);
+                    var ent = terrain.GetEntitiesAtPos(x, y, z, EntityType.Ladder);
                     foreach (Entity e in ent)
                     {
                         CubeFace fc = e.Cface;
 
-                        if ((fc == CubeFace.Left && cff == cx + 1 && z == cz) ||
-                            (fc == CubeFace.Right && cff == cx - 1 && z == cz) ||
-                            (fc == CubeFace.Back && cff == cx && z == cz + 1) ||
-                            (fc == CubeFace.Front && cff == cx && z == cz - 1))
+                        if ((fc == CubeFace.Left && x == cx + 1 && z == cz) ||
+                            (fc == CubeFace.Right && x == cx - 1 && z == cz) ||
+                            (fc == CubeFace.Back && x == cx && z == cz + 1) ||
+                            (fc == CubeFace.Front && x == cx && z == cz - 1))
                         {
                             onLadder = true;
                             ladderOffsets[0] = ladderOffsets[1] = 0;
@@ -324,7 +324,7 @@ namespace SteinkraftXNA
                     }
                 }
 
-                if (terrain.Get(cff, y + 1, z) == 0 && !falling)
+                if (terrain.Get(x, y + 1, z) == 0 && !falling)
                 {
                     if (tryingToAutoJump)
                     {

@@ -242,7 +242,7 @@ namespace SteinkraftXNA.Framework {
       return x*x;
     }
 
-    public static float EulerDistance(float x, float y, float z, float a, float b, float c) {
+    public static float EuclideanDistance(float x, float y, float z, float a, float b, float c) {
       return (float) System.Math.Sqrt(Squared(x - a) + Squared(y - b) + Squared(z - c));
     }
 

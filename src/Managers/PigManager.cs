@@ -66,7 +66,7 @@ namespace SteinkraftXNA.Managers
 				p.Update(camXi, camYi, camZi, delta);
 				foreach (var p2 in pigs)
 				{
-					if (p != p2 && Utils.EulerDistance(p.X, p.Y, p.Z, p2.X, p2.Y, p2.Z) < 2f)
+					if (p != p2 && Utils.EuclideanDistance(p.X, p.Y, p.Z, p2.X, p2.Y, p2.Z) < 2f)
 					{
 						p.DestRot = p.Rot + 90f;
 						p2.DestRot = p2.Rot - 90f;

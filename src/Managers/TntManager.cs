@@ -18,7 +18,7 @@ namespace SteinkraftXNA.Managers
         private readonly Terrain terrain;
 
         private long lastExplTime;
-        private readonly List<TntEntity> trigtnts = new List<TntEntity>();
+        private readonly List<TntEntity> triggeredTnts = new List<TntEntity>();
 
         public TntManager(LandscapeRenderer renderer, Terrain terrain)
         {
@@ -28,9 +28,9 @@ namespace SteinkraftXNA.Managers
 
         public void Update()
         {
-            for (int i = trigtnts.Count - 1; i >= 0; i--)
+            for (int i = triggeredTnts.Count - 1; i >= 0; i--)
             {
-                TntEntity ent = trigtnts[i];
+                TntEntity ent = triggeredTnts[i];
 
                 if (Framework.Utils.GetTicks() - lastExplTime <= TimeBetweenExpl)
                 {
@@ -52,7 +52,7 @@ namespace SteinkraftXNA.Managers
 
                 lastExplTime = Framework.Utils.GetTicks();
 
-                trigtnts.RemoveAt(i);
+                triggeredTnts.RemoveAt(i);
 
                 ExplodeAt(x, y, z);
             }
@@ -80,7 +80,7 @@ namespace SteinkraftXNA.Managers
                             
                             if (!AlreadyStored(tnt))
                             {
-                                trigtnts.Add(tnt);
+                                triggeredTnts.Add(tnt);
                             }
                         }
                     }
@@ -90,17 +90,17 @@ namespace SteinkraftXNA.Managers
 
         private void ExplodePos(int a, int b, int c, int y)
         {
-            int newVal = terrain.GetValid(a, b, c);
+            int blockVal = terrain.GetValid(a, b, c);
 
-            if (newVal == 0 || b == 0)
+            if (blockVal == 0 || b == 0)
             {
                 return;
             }
             
-            if (newVal != 47)
+            if (blockVal != 47)
             {
                 terrain.LazySet(a, b, c, 0);
-                renderer.AddExplAt(a, b, c, newVal, y - ExplRadius);
+                renderer.AddExplAt(a, b, c, blockVal, y - ExplRadius);
                 terrain.RemoveEntityAt(a, b, c, (CubeFace) 23);
             }
             else
@@ -130,7 +130,7 @@ namespace SteinkraftXNA.Managers
 
         private bool AlreadyStored(TntEntity tnt)
         {
-            return trigtnts.Any(tnt.Equals);
+            return triggeredTnts.Any(tnt.Equals);
         }
     }
 

@@ -199,49 +199,49 @@ namespace SteinkraftXNA.Rendering
             Utils.SafeDispose(ref blockPreviewMesh);
             Utils.SafeDispose(ref darkBlockPreviewMesh);
 
-            int col = selectedTexture / 8;
-            int row = selectedTexture % 8;
+            int row = selectedTexture / 8;
+            int col = selectedTexture % 8;
 
             if ((selectedTexture >= 64) && (selectedTexture < 128))
             {
-                col = (selectedTexture == 69) ? 0 : 2 + (selectedTexture - 64);
-                row = 8;
+                row = (selectedTexture == 69) ? 0 : 2 + (selectedTexture - 64);
+                col = 8;
 
                 if (selectedTexture == 66)
                 {
-                    blockPreviewMesh = new BlockMesh(col, row, 1.0f);
-                    darkBlockPreviewMesh = new BlockMesh(col, row, 0.5f);
+                    blockPreviewMesh = new BlockMesh(row, col, 1.0f);
+                    darkBlockPreviewMesh = new BlockMesh(row, col, 0.5f);
                 }
                 else
                 {
-                    blockPreviewMesh = new BlockMesh(col, row, 1.0f, CubeFace.Front, 1.0f);
-                    darkBlockPreviewMesh = new BlockMesh(col, row, 1.0f, CubeFace.Front, 0.5f);
+                    blockPreviewMesh = new BlockMesh(row, col, 1.0f, CubeFace.Front, 1.0f);
+                    darkBlockPreviewMesh = new BlockMesh(row, col, 1.0f, CubeFace.Front, 0.5f);
                 }
 
                 entitySelected = true;
             }
             else if (selectedTexture < 64)
             {
-                blockPreviewMesh = new BlockMesh(col, row);
-                darkBlockPreviewMesh = new BlockMesh(col, row, 0.5f);
+                blockPreviewMesh = new BlockMesh(row, col);
+                darkBlockPreviewMesh = new BlockMesh(row, col, 0.5f);
                 entitySelected = false;
             }
             else
             {
-                col = 2 + (selectedTexture - 128);
-                row = 9;
-                blockPreviewMesh = new BlockMesh(col, row, 1.0f, CubeFace.Front, 1.0f);
-                darkBlockPreviewMesh = new BlockMesh(col, row, 1.0f, CubeFace.Front, 0.5f);
+                row = 2 + (selectedTexture - 128);
+                col = 9;
+                blockPreviewMesh = new BlockMesh(row, col, 1.0f, CubeFace.Front, 1.0f);
+                darkBlockPreviewMesh = new BlockMesh(row, col, 1.0f, CubeFace.Front, 0.5f);
                 entitySelected = true;
             }
 
             if (Globals.Survival)
             {
-                col = 0;
-                row = 10;
+                row = 0;
+                col = 10;
             }
 
-            texPreviewMesh = new QuadMesh(col, row, 0, (Globals.ScrH - Utils.Scl(CshSize)), Utils.Scl(CshSize), Utils.Scl(CshSize));
+            texPreviewMesh = new QuadMesh(row, col, 0, (Globals.ScrH - Utils.Scl(CshSize)), Utils.Scl(CshSize), Utils.Scl(CshSize));
         }
 
         public void Render(bool digMode, bool drawTexSelOverlay, bool paused)

@@ -65,9 +65,9 @@ namespace SteinkraftXNA.Rendering.Meshes
 
         private void Update(TexCoordRect tcr, float alpha, CubeFace face)
         {
-            var ftemp2 = CubeVertices.GenTranslatedPosTexNormalColVertices(0, 0, 0, tcr, bness, bness, bness, alpha);
+            var quadVertices = CubeVertices.GenTranslatedPosTexNormalColVertices(0, 0, 0, tcr, bness, bness, bness, alpha);
 
-            var numWriteCubes = ftemp2.Length;
+            var numWriteCubes = quadVertices.Length;
             if (!(face == CubeFace.None))
             {
                 numWriteCubes /= 6;
@@ -75,12 +75,12 @@ namespace SteinkraftXNA.Rendering.Meshes
 
 
 
-            var ftemp = new float[numWriteCubes * 9/6];
+            var triVertices = new float[numWriteCubes * 9/6];
 
          
 
             var toWrite = 0;
-            for (var i = 0; i < ftemp2.Length; i += 4 * Comps.NumCoordsPerVx())
+            for (var i = 0; i < quadVertices.Length; i += 4 * Comps.NumCoordsPerVx())
             {
                
 
@@ -91,19 +91,19 @@ namespace SteinkraftXNA.Rendering.Meshes
                 // write first three vertices
                 for (var j = i; j < i + 3*Comps.NumCoordsPerVx(); j++)
                 {
-                    ftemp[toWrite] = ftemp2[j];
+                    triVertices[toWrite] = quadVertices[j];
                     toWrite++;
                 }
                 // write third and last vertex
                 for (var j = i + 2*Comps.NumCoordsPerVx(); j < i + 4*Comps.NumCoordsPerVx(); j++)
                 {
-                    ftemp[toWrite] = ftemp2[j];
+                    triVertices[toWrite] = quadVertices[j];
                     toWrite++;
                 }
                 // write first vertex again
                 for (var j = i; j < i + Comps.NumCoordsPerVx(); j++)
                 {
-                    ftemp[toWrite] = ftemp2[j];
+                    triVertices[toWrite] = quadVertices[j];
                     toWrite++;
                 }
                 
@@ -113,7 +113,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 
   
 
-            SetData(ftemp);
+            SetData(triVertices);
         }
     }
 }

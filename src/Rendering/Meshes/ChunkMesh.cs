@@ -279,9 +279,9 @@ namespace SteinkraftXNA.Rendering.Meshes
 		{
 			int i;
 
-			bool flag1 = curVertices[0].U == 0.0f && curVertices[0].V == 0.0f;
+			bool grassBlock = curVertices[0].U == 0.0f && curVertices[0].V == 0.0f;
 
-			if (flag1)
+			if (grassBlock)
 			{
 				if (side || bottom)
 				{
