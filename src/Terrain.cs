@@ -174,10 +174,10 @@ namespace SteinkraftXNA
 		{
 			VisibleFaces vf = new VisibleFaces
 			{
-				Front = z == InvisDoor || IsEmptyOrGlass(x, y, z + 1),
+				Front = z == MaxZ - 1 || IsEmptyOrGlass(x, y, z + 1),
 				Back = z == 0 || IsEmptyOrGlass(x, y, z - 1),
 				Left = x == 0 || IsEmptyOrGlass(x - 1, y, z),
-				Right = x == InvisDoor || IsEmptyOrGlass(x + 1, y, z),
+				Right = x == MaxX - 1 || IsEmptyOrGlass(x + 1, y, z),
 				Bottom = y == 0 || IsEmptyOrGlass(x, y - 1, z),
 				Top = y == MaxY - 1 || IsEmptyOrGlass(x, y + 1, z)
 			};
@@ -454,11 +454,11 @@ namespace SteinkraftXNA
 
 		public bool OpenDoorAt(int x, int y, int z)
 		{
-			List<Entity> entitie = GetEntitiesAtPos(x, y, z);
-			List<Entity> underentitie = GetEntitiesAtPos(x, y - 1, z);
+			List<Entity> entitiesHere = GetEntitiesAtPos(x, y, z);
+			List<Entity> entitiesBelow = GetEntitiesAtPos(x, y - 1, z);
 
-			return entitie.Any(ent => ent.Type == EntityType.DoorXOpen || ent.Type == EntityType.DoorZOpen)
-			       || underentitie.Any(ent => ent.Type == EntityType.DoorXOpen || ent.Type == EntityType.DoorZOpen);
+			return entitiesHere.Any(ent => ent.Type == EntityType.DoorXOpen || ent.Type == EntityType.DoorZOpen)
+			       || entitiesBelow.Any(ent => ent.Type == EntityType.DoorXOpen || ent.Type == EntityType.DoorZOpen);
 		}
 
 		public bool IsEmptyOrGlass(int x, int y, int z)
@@ -552,8 +552,8 @@ namespace SteinkraftXNA
 					for (int i = 0; i < 4; i++)
 					{
 						float frequency = Utils.Pow(2f, i);
-						float amplitue = Utils.Pow(persistence, i);
-						total += Noise.CalcNoise(x*frequency/zoom, z/zoom*frequency, r)*amplitue;
+						float amplitude = Utils.Pow(persistence, i);
+						total += Noise.CalcNoise(x*frequency/zoom, z/zoom*frequency, r)*amplitude;
 					}
 
 					int height = (int) (total*TmaxY/2f + TmaxY/2);
