@@ -520,7 +520,7 @@ namespace SteinkraftXNA
 					int height;
 					if (smallSteps)
 					{
-						height = 8 + (Utils.Rand()%MaxSmallStepDiff - 1);
+						height = DefaultHeight + (Utils.Rand()%MaxSmallStepDiff - 1);
 						height = height >= TmaxY ? TmaxY - 1 : height;
 						height = height < 0 ? 0 : height;
 					}
@@ -624,7 +624,7 @@ namespace SteinkraftXNA
 
 		private byte RandomlyChooseTexId()
 		{
-			return (byte) ((Utils.Rand()%64) + 1);
+			return (byte) ((Utils.Rand()%Globals.NumTextures) + 1);
 		}
 
 		private byte ChooseTexForHeight(int blockHeight, int colHeight)

@@ -83,11 +83,11 @@ namespace SteinkraftXNA.Framework {
     }
 
     public static float Txcrd(float u) {
-      return u/256.0f;
+      return u/Globals.ActTexSize;
     }
 
     public static TexCoordPair Txcrds(float u, float v) {
-      return new TexCoordPair(u/256.0f, v/256.0f);
+      return new TexCoordPair(u/Globals.ActTexSize, v/Globals.ActTexSize);
     }
 
     private static readonly Dictionary<SoundsType, SoundEffect> sfxs = new Dictionary<SoundsType, SoundEffect>();

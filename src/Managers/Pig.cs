@@ -38,13 +38,13 @@ namespace SteinkraftXNA.Managers
 
 		public void Update(int cx, int cy, int cz, long delta)
 		{
-			float fdelta = 0.00025f*delta;
+			float fdelta = PigManager.PigSpeed*delta;
 
 			if (CanFall())
 			{
 				falling = true;
-				Y += fallVel < -0.9999f ? -0.9999f : fallVel;
-				fallVel -= 0.000981f*delta;
+				Y += fallVel < PigManager.MaxFspeedPerTick ? PigManager.MaxFspeedPerTick : fallVel;
+				fallVel -= PigManager.PigFallAccel*delta;
 			}
 			else if (falling)
 			{
@@ -52,16 +52,16 @@ namespace SteinkraftXNA.Managers
 				falling = false;
 			}
 
-			if (Utils.GetTicks() - LastDestRotChange > 10000)
+			if (Utils.GetTicks() - LastDestRotChange > PigManager.RotChgFreq)
 			{
 				DestRot = Utils.Rand()%365;
 				LastDestRotChange = Utils.GetTicks();
 			}
 
 			if (DestRot - Rot > 1)
-				Rot += 2;
+				Rot += PigManager.RotAdaptionSpeed;
 			else if (Rot - DestRot > 1)
-				Rot -= 2;
+				Rot -= PigManager.RotAdaptionSpeed;
 
 			Vector3 oldPos = new Vector3(X, Y, Z);
 

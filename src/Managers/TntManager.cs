@@ -46,7 +46,7 @@ namespace SteinkraftXNA.Managers
 
                 terrain.LazySet(x, y, z, 0);
                 renderer.AddExplAt(x, y, z, TntTexIndex, y - ExplRadius);
-                terrain.RemoveEntityAt(x, y, z, (CubeFace) 23);
+                terrain.RemoveEntityAt(x, y, z, CubeFace.Any);
 
                 Framework.Utils.PlaySound(SoundsType.Dig);
 
@@ -68,7 +68,7 @@ namespace SteinkraftXNA.Managers
                 {
                     for (int c = z - 1; c <= z + 1; c++)
                     {
-                        if (terrain.GetValid(a, b, c) == 47)
+                        if (terrain.GetValid(a, b, c) == TntTexIndex + 1)
                         {
                             TntEntity tnt = new TntEntity
                                 (
@@ -97,11 +97,11 @@ namespace SteinkraftXNA.Managers
                 return;
             }
             
-            if (blockVal != 47)
+            if (blockVal != TntTexIndex + 1)
             {
                 terrain.LazySet(a, b, c, 0);
                 renderer.AddExplAt(a, b, c, blockVal, y - ExplRadius);
-                terrain.RemoveEntityAt(a, b, c, (CubeFace) 23);
+                terrain.RemoveEntityAt(a, b, c, CubeFace.Any);
             }
             else
             {

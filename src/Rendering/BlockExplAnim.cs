@@ -26,8 +26,8 @@ namespace SteinkraftXNA.Rendering
 			int xyzSize = numComps*BlockExplAnimManager.NumParticles;
 			var xyzVals = new float[xyzSize*2];
 
-			int row = texId/8;
-			int col = texId%8;
+			int row = texId/Globals.NumTexPerRow;
+			int col = texId%Globals.NumTexPerRow;
 
 			int currfArray = 0;
 
@@ -37,8 +37,8 @@ namespace SteinkraftXNA.Rendering
 				float yp = (Utils.Rand()%98+1)*0.01f;
 				float zp = (Utils.Rand()%98+1)*0.01f;
 
-				float u = (xp + col)*0.0625f;
-				float v = (zp + row)*0.0625f;
+				float u = (xp + col)*Globals.TexCoordFactor;
+				float v = (zp + row)*Globals.TexCoordFactor;
 
 				xyzVals[currfArray] = xp - 0.5f;
 				xyzVals[currfArray + 1] = yp - 0.5f;

@@ -199,10 +199,10 @@ namespace SteinkraftXNA.Rendering
             Utils.SafeDispose(ref blockPreviewMesh);
             Utils.SafeDispose(ref darkBlockPreviewMesh);
 
-            int row = selectedTexture / 8;
-            int col = selectedTexture % 8;
+            int row = selectedTexture / Globals.NumTexPerRow;
+            int col = selectedTexture % Globals.NumTexPerRow;
 
-            if ((selectedTexture >= 64) && (selectedTexture < 128))
+            if ((selectedTexture >= Globals.NumTextures) && (selectedTexture < 128))
             {
                 row = (selectedTexture == 69) ? 0 : 2 + (selectedTexture - 64);
                 col = 8;
@@ -220,7 +220,7 @@ namespace SteinkraftXNA.Rendering
 
                 entitySelected = true;
             }
-            else if (selectedTexture < 64)
+            else if (selectedTexture < Globals.NumTextures)
             {
                 blockPreviewMesh = new BlockMesh(row, col);
                 darkBlockPreviewMesh = new BlockMesh(row, col, 0.5f);

@@ -118,11 +118,11 @@ namespace SteinkraftXNA.Rendering
 			switch (visFace)
 			{
 					case CubeFace.Back:
-						Utils.GlTranslatef(0f, 0f, -0.01f);
+						Utils.GlTranslatef(0f, 0f, -HlightFaceOffset);
 						highlightBlock.Render(6, 6);
 						break;
 					case CubeFace.Bottom:
-						Utils.GlTranslatef(0f, -0.01f, 0f);
+						Utils.GlTranslatef(0f, -HlightFaceOffset, 0f);
 						highlightBlock.Render(24, 6);
 						break;
 					case CubeFace.Front:
@@ -130,7 +130,7 @@ namespace SteinkraftXNA.Rendering
 						highlightBlock.Render(0, 6);
 						break;
 					case CubeFace.Left:
-						Utils.GlTranslatef(-0.01f, 0f, 0f);
+						Utils.GlTranslatef(-HlightFaceOffset, 0f, 0f);
 						highlightBlock.Render(12, 6);
 						break;
 					case CubeFace.Right:

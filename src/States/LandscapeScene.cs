@@ -253,7 +253,7 @@ namespace SteinkraftXNA.States
 					int camXi = (int) cam.Pos.X;
 					int camYBelow = (int) cam.Pos.Y - 1;
 					int camZi = (int) cam.Pos.Z;
-					bool placedOnDoor = terrain.Get(selBlockPos.X, selBlockPos.Y, selBlockPos.Z) == 255;
+					bool placedOnDoor = terrain.Get(selBlockPos.X, selBlockPos.Y, selBlockPos.Z) == Terrain.InvisDoor;
 					if (terrain.Get(selX, selY, selZ) == 0)
 					{
                         if (camXi == selX && camZi == selZ)
@@ -294,7 +294,7 @@ namespace SteinkraftXNA.States
 							{
 								if (!placedOnDoor)
 								{
-									etype = (EntityType) (Utils.Abs(camXi - selX) > Utils.Abs(camZi - selZ) ? 5 : 7);
+									etype = Utils.Abs(camXi - selX) > Utils.Abs(camZi - selZ) ? EntityType.DoorX : EntityType.DoorZ;
 								}
 								else
 								{
@@ -401,18 +401,18 @@ namespace SteinkraftXNA.States
 							if (placedOnDoor) return;
 							if (isDoor)
 							{
-								terrain.Set(selX, selY, selZ, 255);
-								terrain.Set(selX, selY + 1, selZ, 255);
+								terrain.Set(selX, selY, selZ, Terrain.InvisDoor);
+								terrain.Set(selX, selY + 1, selZ, Terrain.InvisDoor);
 							}
 							else if (IsStandingEntity(etype, false, false, viz))
 							{
-								terrain.Set(selX, selY, selZ, 254);
+								terrain.Set(selX, selY, selZ, Terrain.InvisSolid);
 							}
 						}
-						else if (SelectedTexture == 45)
+						else if (SelectedTexture == TntManager.FireTexIndex)
 						{
 							var blockBelowY = terrain.GetYOfBlockBelow(selX, selY, selZ);
-							landscapeRenderer.AddExplAt(selX, selY, selZ, 45, blockBelowY);
+							landscapeRenderer.AddExplAt(selX, selY, selZ, TntManager.FireTexIndex, blockBelowY);
 							tntManager.FireAt(selX, selY, selZ);
 						}
 						else if (SelectedTexture == PigManager.PigTexIndex)
@@ -443,14 +443,14 @@ namespace SteinkraftXNA.States
 						var blockBelowY = terrain.GetYOfBlockBelow(cmDigX, cmDigY, cmDigZ);
 						switch (digTexIndex + 1)
 						{
-							case 255:
-								int yDiff = terrain.Get(cmDigX, cmDigY - 1, cmDigZ) == 255 ? -1 : 1;
+							case Terrain.InvisDoor:
+								int yDiff = terrain.Get(cmDigX, cmDigY - 1, cmDigZ) == Terrain.InvisDoor ? -1 : 1;
 								terrain.RemoveEntityAt(cmDigX, cmDigY + yDiff, cmDigZ);
 								digTexIndex = 6;
 								landscapeRenderer.AddExplAt(cmDigX, cmDigY + yDiff, cmDigZ, digTexIndex, blockBelowY);
 								terrain.Set(cmDigX, cmDigY + yDiff, cmDigZ, 0);
 								break;
-							case 254:
+							case Terrain.InvisSolid:
 								digTexIndex = 6;
 								break;
 						}
@@ -502,7 +502,7 @@ namespace SteinkraftXNA.States
                         new Vector3(128.5f, 21f, 128.5f), // eyePos
                         new Vector3(0f, 0f, 1f), // normal
 					    Vector3.Up, // upVec
-						1.2217305f,
+						Globals.FovRad,
 						G.GraphicsDevice.Viewport.AspectRatio // aspRatio
 						);
 

@@ -32,7 +32,7 @@ namespace SteinkraftXNA.Framework.Rendering
 			: this(x, y, w, h, pair1.U, pair1.V, pair2.U, pair2.V) { }
 
 		public Sprite(int x, int y, int w, int h, TexCoordRect tcr)
-			: this(x, y, w, h, tcr.MinU / 256f, tcr.MaxU / 256f, tcr.MinV / 256f, tcr.MaxV / 256f) { }
+			: this(x, y, w, h, tcr.MinU / Globals.ActTexSize, tcr.MaxU / Globals.ActTexSize, tcr.MinV / Globals.ActTexSize, tcr.MaxV / Globals.ActTexSize) { }
 
 		public bool PointInside(int px, int py)
 		{

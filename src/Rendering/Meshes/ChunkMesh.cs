@@ -23,7 +23,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 		/// <summary>
 		/// Erstellt bzw. lädt den Chunk.
 		/// </summary>
-		public ChunkMesh(Terrain t) : this(t, 0, 256, 0, 256)
+		public ChunkMesh(Terrain t) : this(t, 0, Terrain.MaxX, 0, Terrain.MaxZ)
 		{
 		}
 
@@ -38,7 +38,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 			this.minZ	= minZ;
 			this.maxZ	= maxZ;
 
-			bbox = new BoundingBox(new Vector3(minX, 0f, minZ), new Vector3(maxX, 16f, maxZ));
+			bbox = new BoundingBox(new Vector3(minX, 0f, minZ), new Vector3(maxX, Terrain.MaxY, maxZ));
 			SetupBuffers();
 		}
 
@@ -67,7 +67,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 
 			Utils.GlPushMatrix();
 			Utils.GlTranslatef(minX, 0f, minZ);
-			Utils.GlScalef(maxX - minX, 16f, maxZ - minZ);
+			Utils.GlScalef(maxX - minX, Terrain.MaxY, maxZ - minZ);
 
 			block.Render();
 
@@ -115,7 +115,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 
 			for (int x = minX; x < maxX; ++x)
 			{
-				for (int y = 0; y < 16; ++y)
+				for (int y = 0; y < Terrain.MaxY; ++y)
 				{
 					for (int z = minZ; z < maxZ; ++z)
 					{
@@ -162,7 +162,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 
 				if (!vf.AllInvisible())
 				{
-					AddBlock(vf, x, y, z, id / 8, id % 8);
+					AddBlock(vf, x, y, z, id / Globals.NumTexPerRow, id % Globals.NumTexPerRow);
 				}
 			}
 		}
@@ -170,7 +170,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 		private void AddBlock(VisibleFaces vfaces, int x, int y, int z, int texRow, int texCol)
 		{
 			// Texcoord berechnen
-			TexCoordRect tcr = new TexCoordRect(0.0625f * texCol, 0.0625f * (texCol + 1), 0.0625f * texRow, 0.0625f * (texRow + 1));
+			TexCoordRect tcr = new TexCoordRect(Globals.TexCoordFactor * texCol, Globals.TexCoordFactor * (texCol + 1), Globals.TexCoordFactor * texRow, Globals.TexCoordFactor * (texRow + 1));
 
 			AddBlock(vfaces, x, y, z, tcr);
 		}

@@ -9,7 +9,7 @@ namespace SteinkraftXNA.Rendering.Meshes {
     /** constructs a quad at the given position and size with a texture cell as texcoords */
 
     public QuadMesh(int texRow, int texCol, int x, int y, int w, int h) {
-      Update((float) 0.0625*texCol, (float) 0.0625*(texCol + 1), (float) 0.0625*texRow, (float) 0.0625*(texRow + 1), x, y,
+      Update(Globals.TexCoordFactor*texCol, Globals.TexCoordFactor*(texCol + 1), Globals.TexCoordFactor*texRow, Globals.TexCoordFactor*(texRow + 1), x, y,
         w, h);
     }
 
@@ -17,7 +17,7 @@ namespace SteinkraftXNA.Rendering.Meshes {
     }
 
     public QuadMesh(TexCoordRect tcr, int x, int y, int w, int h, float alpha) {
-      Update(tcr.MinU/256f, tcr.MaxU/256f, tcr.MinV/256f, tcr.MaxV/256f, x, y, w, h, alpha);
+      Update(tcr.MinU/Globals.ActTexSize, tcr.MaxU/Globals.ActTexSize, tcr.MinV/Globals.ActTexSize, tcr.MaxV/Globals.ActTexSize, x, y, w, h, alpha);
     }
 
     public QuadMesh(float minU, float maxU, float minV, float maxV, int x, int y, int w, int h) {

@@ -74,7 +74,6 @@ namespace SteinkraftXNA.Rendering.Meshes
                 }
             }
 
-            const int numVertPerVx = 3;
             float[] coords = new float[]
             {
                 x - cloudSize, CloudY + cloudY, z + cloudSize,
@@ -93,9 +92,9 @@ namespace SteinkraftXNA.Rendering.Meshes
                 int n = p/Comps.NumCoordsPerVx();
                 for (int i2 = 0; i2 < Comps.NumCoordsPerVx(); i2++)
                 {
-                    if (i2 <= numVertPerVx - 1)
+                    if (i2 <= VertexComponents.NumPositionCoords - 1)
                     {
-                        verts[p + i2 + offset] = coords[n*numVertPerVx + i2];
+                        verts[p + i2 + offset] = coords[n*VertexComponents.NumPositionCoords + i2];
                     }
                     else
                     {
