@@ -77,7 +77,7 @@ namespace SteinkraftXNA
 
         // Used to scale down gui elements on small displays in the Buttons class
 
-        public static float ScaleFactor = ((((float)ScrH) / 320f)*1.5f);
+        public static float ScaleFactor = ScrH / 320f * 1.5f;
 
         public static VisualDetailType VisualDetail = VisualDetailType.Medium;
     }

@@ -42,9 +42,7 @@ namespace SteinkraftXNA {
     };
 
     public static string GetRandomText() {
-      int rand = Utils.Rand();
-      int rval = rand%RandTxts.Length;
-      return RandTxts[rval];
+      return RandTxts[Utils.Rand()%RandTxts.Length];
     }
   }
 }

@@ -72,14 +72,13 @@ namespace SteinkraftXNA.States
 
 		public override void ProcessKeyboardInput(KeyboardState keyState, long delta)
 		{
-			Vector3 tmpU = cam.U;
 			if (keyState.IsKeyDown(Keys.A))
 			{
-				mvmt.StrafeLeft(delta * Kmovf, tmpU, false);
+				mvmt.StrafeLeft(delta * Kmovf, cam.U, false);
 			}
 			if (keyState.IsKeyDown(Keys.D))
 			{
-				mvmt.StrafeRight(delta * Kmovf, tmpU, false);
+				mvmt.StrafeRight(delta * Kmovf, cam.U, false);
 			}
 			if (keyState.IsKeyDown(Keys.W) || keyState.IsKeyDown(Keys.Up))
 			{

@@ -617,8 +617,8 @@ namespace SteinkraftXNA.States
             {
                 for (int y = 0; y < Globals.ScrH; y += 32)
                 {
-                    sb.AddSpr(new Sprite(x, y, 32, 32, (col * 16 + 0f) / 256f,
-                        ((col + 1) * 16 + 0f) * 0.999f / 256f,
+                    sb.AddSpr(new Sprite(x, y, 32, 32, col * 16 / 256f,
+                        (col + 1) * 16 * 0.999f / 256f,
                         (row * 16) / 256f, ((row + 1) * 16) * 0.999f / 256f));
                 }
             }

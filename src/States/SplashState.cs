@@ -51,9 +51,8 @@ namespace SteinkraftXNA.States
 				for (int x = 0; x < Globals.ScrW; x += 32)
 					for (int y = 0; y < Globals.ScrH; y += 32)
 						sb.AddSpr(new Sprite(x, y, 32, 32, 0.1875f, 0.24960938f, 0.125f, 0.18710938f));
-				const string s = "PetraVis";
 
-				sb.AddText(0, 0, s, 4f, true);
+				sb.AddText(0, 0, "PetraVis", 4f, true);
 
 				sb.AddText(Globals.ScrW/2-80, Globals.ScrH/2-50, "Tap to start");
 				showingSpl = true;

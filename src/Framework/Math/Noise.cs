@@ -32,8 +32,8 @@ namespace SteinkraftXNA.Framework.Math
         private static float TrigInterp(float a, float b, float x)
         {
             var ft = x*(float) System.Math.PI;
-            var f = (float) (1 - Utils.Cosf(ft))*0.5f;
-            return (float) (a*(1 - f) + b*f);
+            var f = (1 - Utils.Cosf(ft))*0.5f;
+            return a*(1 - f) + b*f;
         }
     }
 }

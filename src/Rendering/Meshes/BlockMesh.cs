@@ -68,7 +68,7 @@ namespace SteinkraftXNA.Rendering.Meshes
             var quadVertices = CubeVertices.GenTranslatedPosTexNormalColVertices(0, 0, 0, tcr, bness, bness, bness, alpha);
 
             var numWriteCubes = quadVertices.Length;
-            if (!(face == CubeFace.None))
+            if (face != CubeFace.None)
             {
                 numWriteCubes /= 6;
             }

@@ -345,7 +345,7 @@ namespace SteinkraftXNA.Rendering.Meshes
 		{
 			for (int i = offset; i < offset + (4 * Comps.NumCoordsPerVx()); i += Comps.NumCoordsPerVx())
 			{
-				float curBrightness = brightness * (1.0f - ((float)(adjNums[(i - offset) / Comps.NumCoordsPerVx()])) / 5.04f);
+				float curBrightness = brightness * (1.0f - adjNums[(i - offset) / Comps.NumCoordsPerVx()] / 5.04f);
 				curBrightness = curBrightness >= 0.0f ? curBrightness : 0.0f;
 
 				float x = verts[i];
